@@ -1,0 +1,33 @@
+using CoverageDataManager.Core.Database.Identity;
+using UnityEngine;
+
+public class InfoLabel : UIDropDownItem
+{
+    [SerializeField]
+    private UILabel Label;
+    [SerializeField]
+    private UILabel Value;
+
+    // Use this for initialization
+    void Start ()
+	{
+    }
+
+    public void DisplayAttribute(Attribute pSatAttr)
+    {
+        Label.text = pSatAttr.Label + " : ";
+        Value.text = pSatAttr.Value;
+        Bounds tmp = NGUIMath.CalculateRelativeWidgetBounds(Label.transform);
+        Vector3 tmp2 = Value.transform.localPosition;
+
+        tmp2.x = (tmp.size.x * Label.transform.localScale.x + Label.transform.localPosition.x);
+        Value.transform.localPosition = tmp2;
+    }
+
+    public override int UpdateDepth(int startDepth)
+    {
+        Label.depth = startDepth--;
+        Value.depth = startDepth--;
+        return startDepth;
+    }
+}
