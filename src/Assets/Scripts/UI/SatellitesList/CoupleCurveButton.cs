@@ -1,4 +1,4 @@
-using CoverageDataManager.Core.Database.Identity;
+using static CoverageDataManager.Core.Database.Identity;
 using UnityEngine;
 
 public class CoupleCurveButton : MonoBehaviour

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.IO;
 using CoverageDataManager.Core.Database;
-using CoverageDataManager.Core.Database.Identity;
+using static CoverageDataManager.Core.Database.Identity;
 using UnityEngine;
 using Utils.IO;
 using Random = UnityEngine.Random;

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ZoneBouton : MonoBehaviour {
+
+	public bool currentState;
+
+	void Start () {
+		currentState = true;
+	}
+
+	void OnClick() {
+		currentState = !currentState;
+	}
+}
