@@ -182,13 +182,15 @@ public static class NGUIMath
     /// <summary>The boxes of the widgets under child, in root's space; empty bounds at zero when none.</summary>
     public static Bounds CalculateRelativeWidgetBounds(Transform root, Transform child)
     {
-        Matrix4x4 toRoot = root.worldToLocalMatrix;
         bool any = false;
         Bounds b = new Bounds(Vector3.zero, Vector3.zero);
         foreach (UIWidget w in child.GetComponentsInChildren<UIWidget>())
         {
             Bounds box = w.LocalBox;
-            Matrix4x4 m = toRoot * w.transform.localToWorldMatrix;
+            Matrix4x4 m = Matrix4x4.identity;
+            Transform t = w.transform;
+            for (; t != null && t != root; t = t.parent) m = Matrix4x4.TRS(t.localPosition, t.localRotation, t.localScale) * m;
+            if (t == null) m = root.worldToLocalMatrix * w.transform.localToWorldMatrix;
             foreach (Vector3 corner in new[] { box.min, box.max, new Vector3(box.min.x, box.max.y, 0f), new Vector3(box.max.x, box.min.y, 0f) })
             {
                 Vector3 p = m.MultiplyPoint3x4(corner);
