@@ -29,24 +29,22 @@ public static class Program
         AppScene.Build();
     }
 
-    /// <summary>An object by name, or by a path of names from the top; inactive ones too.</summary>
+    /// <summary>An object by name (an active one first), or by a path of names from the top; inactive ones too.</summary>
     public static GameObject Find(string name)
     {
         string[] path = name.Split('/');
-        foreach (GameObject root in PlayerLoop.roots.ToArray())
+        if (path.Length > 1)
         {
-            if (path.Length > 1)
+            foreach (GameObject root in PlayerLoop.roots.ToArray().Where(r => r.name == path[0]))
             {
-                if (root.name != path[0]) continue;
                 Transform t = root.transform;
                 for (int i = 1; t != null && i < path.Length; i++) t = t.FindChild(path[i]);
                 if (t != null) return t.gameObject;
             }
-            else
-                foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
-                    if (t.name == name) return t.gameObject;
+            return null;
         }
-        return null;
+        Transform[] all = PlayerLoop.roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == name).ToArray();
+        return (all.FirstOrDefault(t => t.gameObject.activeInHierarchy) ?? all.FirstOrDefault())?.gameObject;
     }
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
