@@ -91,7 +91,7 @@ public static class UtilsExt
 		settings.Indent = true;
 		settings.IndentChars = "\t";
 		settings.NewLineChars = Environment.NewLine;
-		settings.ConformanceLevel = ConformanceLevel.Fragment;
+		settings.ConformanceLevel = ConformanceLevel.Document;
 
 		using (TextWriter sw = new StringWriterExtended (Encoding.UTF8)) {
 			using (XmlWriter writer = XmlWriter.Create (sw, settings)) {
@@ -152,7 +152,7 @@ public static class UtilsExt
 		settings.Indent = true;
 		settings.IndentChars = "\t";
 		settings.NewLineChars = Environment.NewLine;
-		settings.ConformanceLevel = ConformanceLevel.Fragment;
+		settings.ConformanceLevel = ConformanceLevel.Document;
 		using (FileStream fs = new FileStream (path, FileMode.Create)) {
 			using (XmlWriter writer = XmlWriter.Create (fs, settings)) {
 				XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces ();
@@ -207,11 +207,6 @@ public static class UtilsExt
 		XmlDocument toRet = new XmlDocument ();
 		using (XmlWriter writer = toRet.CreateNavigator ().AppendChild ()) {
 				
-			writer.Settings.Encoding = Encoding.UTF8;
-			writer.Settings.Indent = true;
-			writer.Settings.IndentChars = "\t";
-			writer.Settings.NewLineChars = Environment.NewLine;
-			writer.Settings.ConformanceLevel = ConformanceLevel.Fragment;
 
 			XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces ();
 			namespaces.Add (string.Empty, string.Empty);
@@ -410,13 +405,13 @@ public static class UtilsExt
 
     public static Vector3 GetScale(this Matrix4x4 m)
     {
-        float scaleX = Mathf.Sqrt(m.m00 * m.m00 + m.m01 * m.m01 + m.m02 * m.m02);
-        float scaleY = Mathf.Sqrt(m.m10 * m.m10 + m.m11 * m.m11 + m.m12 * m.m12);
-        float scaleZ = Mathf.Sqrt(m.m20 * m.m20 + m.m21 * m.m21 + m.m22 * m.m22);
+        float scaleX = Mathf.Sqrt(m.m00 * m.m00 + m.m10 * m.m10 + m.m20 * m.m20);
+        float scaleY = Mathf.Sqrt(m.m01 * m.m01 + m.m11 * m.m11 + m.m21 * m.m21);
+        float scaleZ = Mathf.Sqrt(m.m02 * m.m02 + m.m12 * m.m12 + m.m22 * m.m22);
         return new Vector3(scaleX, scaleY, scaleZ);
     }
 
-    public static void Negate(this Matrix4x4 m)
+    public static void Negate(this ref Matrix4x4 m)
     {
         m.m00 = -m.m00;
         m.m10 = -m.m10;
@@ -438,9 +433,9 @@ public static class UtilsExt
     #endregion
 
     #region Scale
-    public static void Scale(this Vector4 v, float f) { v.Scale(new Vector4(f, f, f, f)); }
-    public static void Scale(this Vector3 v, float f) { v.Scale(new Vector3(f, f, f)); }
-    public static void Scale(this Vector2 v, float f) { v.Scale(new Vector2(f, f)); }
+    public static void Scale(this ref Vector4 v, float f) { v.Scale(new Vector4(f, f, f, f)); }
+    public static void Scale(this ref Vector3 v, float f) { v.Scale(new Vector3(f, f, f)); }
+    public static void Scale(this ref Vector2 v, float f) { v.Scale(new Vector2(f, f)); }
     #endregion
 
     #region Quaternions
