@@ -60,6 +60,7 @@ namespace UnityEngine
             foreach (GameObject g in roots.ToArray()) foreach (GameObject s in g.Subtree()) Kill(s);
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear();
             Time.time = Time.deltaTime = 0f;
+            Screen.width = 1024; Screen.height = 768;
             Input.mousePosition = Vector3.zero;
             Input.SetMouseButton(0, false);
             PlayerPrefs.DeleteAll();
