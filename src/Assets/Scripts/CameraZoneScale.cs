@@ -24,7 +24,7 @@ public class CameraZoneScale : MonoBehaviour {
 		float scaleX = (boundsMenu.size.x - this.LeftMenu.transform.localPosition.x)/Screen.width;
 		float scaleY = boundsBottomMenu.size.y/Screen.height;
 		// Correction du rect de la camera
-		this.camera.rect = new Rect(0f,scaleY,1f-scaleX,1-scaleY);
+		this.camera.rect = new Rect(scaleX,scaleY,1f-scaleX,1-scaleY);
 	}
 	
 	
