@@ -144,7 +144,7 @@ public class CameraManipulation : InteractionZone {
 	
 	void  FingerGestures_OnDragMove ( Vector2 fingerPos , Vector2 delta  )
 	{
-		if  (Input.mousePosition.x < Screen.width - largueurBandeBleu || buttonFullscreen.isFullScreen  == true){
+		if  (Input.mousePosition.x > largueurBandeBleu || buttonFullscreen.isFullScreen  == true){
 
 			if(Input.mousePosition.y > hauteurBandeGrise && hasOverlay == false){
 				// Workaround: prevent the earth from moving after a panning gesture
