@@ -62,6 +62,12 @@ public static class Program
             Console.WriteLine("Not found: " + w[1]);
             return;
         }
+        try { Command(w, go, mouse, line); }
+        catch (Exception e) { Debug.LogException(e); }
+    }
+
+    static void Command(string[] w, GameObject go, Vector3 mouse, string line)
+    {
         switch (w.Length > 1 || w[0] == "gui" ? w[0] : string.Empty)
         {
             case "wait": PlayerLoop.Play(F(w[1])); break;

@@ -57,7 +57,8 @@ namespace UnityEngine
         /// <summary>Empties the scene and resets time, input, screen and preferences.</summary>
         public static void Clear()
         {
-            foreach (GameObject g in roots.ToArray()) foreach (GameObject s in g.Subtree()) Kill(s);
+            foreach (GameObject g in roots.ToArray()) QueueDestroy(g);
+            ProcessDestroys();
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear();
             Time.time = Time.deltaTime = 0f;
             Screen.width = 1024; Screen.height = 768;
