@@ -145,9 +145,10 @@ public class UIPieMenu : IgnoreTimeScale
 		get { return mAbsoluteDeltaStart; }
 		set
 		{
+			float delta = value - mAbsoluteDeltaStart;
 			mAbsoluteDeltaStart = value;
 			
-			DeltaStart = Mathf.Repeat(mAbsoluteDeltaStart, mStepPie);
+			DeltaStart += delta;
 		}
 	}
 	
@@ -310,12 +311,12 @@ public class UIPieMenu : IgnoreTimeScale
 	
 	public bool RestrictWithinBounds(bool instant)
 	{
-        float nbrad = DeltaStart + mItemStart*mStepPie;
+        float nbrad = DeltaStart - mItemStart*mStepPie;
         if (nbrad > 0.001f)
         {
             if (!instant)
             {
-                SpinSpringPosition sp = SpinSpringPosition.Begin(gameObject, -nbrad, 13f);
+                SpinSpringPosition sp = SpinSpringPosition.Begin(gameObject, mAbsoluteDeltaStart - nbrad, 13f);
                 sp.onFinished = InitSpinSpring;
             }
             else mMomentum = Vector3.zero;
@@ -345,7 +346,7 @@ public class UIPieMenu : IgnoreTimeScale
 		mStarted = true;
 		mDeltaStart = 0f;
 		mAbsoluteDeltaStart = 0f;
-		mFirstStep = true;
+		mFirstStep = false;
 		mItemStart = 0;
 		mTweenDuration = 0.8f;
 		Reposition();
