@@ -63,7 +63,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public struct CombineInstance
@@ -100,7 +99,6 @@ namespace UnityEngine
             if (submesh >= mSubMeshes.Count) subMeshCount = submesh + 1;
             mSubMeshes[submesh] = (int[])triangles.Clone();
         }
-        public int[] GetTriangles(int submesh) { return (int[])mSubMeshes[submesh].Clone(); }
         public Bounds bounds
         {
             get
@@ -190,7 +188,6 @@ namespace UnityEngine
             shader = new Shader(m.Success ? m.Groups[1].Value : contents);
             name = shader.name;
         }
-        public Material(Shader shader) { this.shader = shader; name = shader.name; }
         public Material(Material source)
         {
             name = source.name;
@@ -202,9 +199,7 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { return floats.TryGetValue(propertyName, out float v) ? v : 0f; }
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return textures.TryGetValue(propertyName, out Texture t) ? t : null; }
     }
@@ -227,6 +222,5 @@ namespace UnityEngine
     public sealed class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f;
     }
 }
