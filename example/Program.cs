@@ -29,19 +29,20 @@ public static class Program
         AppScene.Build();
     }
 
-    /// <summary>An object by name, or by a path of names from the top; inactive ones too.</summary>
+    /// <summary>An object by name, or by a path of names from the top (or from any object's name); inactive ones too.</summary>
     public static GameObject Find(string name)
     {
         string[] path = name.Split('/');
         foreach (GameObject root in PlayerLoop.roots.ToArray())
         {
             if (path.Length > 1)
-            {
-                if (root.name != path[0]) continue;
-                Transform t = root.transform;
-                for (int i = 1; t != null && i < path.Length; i++) t = t.FindChild(path[i]);
-                if (t != null) return t.gameObject;
-            }
+                foreach (Transform top in root.GetComponentsInChildren<Transform>(true))
+                {
+                    if (top.name != path[0]) continue;
+                    Transform t = top;
+                    for (int i = 1; t != null && i < path.Length; i++) t = t.FindChild(path[i]);
+                    if (t != null) return t.gameObject;
+                }
             else
                 foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
                     if (t.name == name) return t.gameObject;
