@@ -45,6 +45,7 @@ public class PageTests
     {
         Run("click bTree1aaTree2", "wait 1");
         Assert.Equal("SATA", Go("SatellitePage/Title").GetComponent<UILabel>().text);
+        Assert.StartsWith("Made-up satellite covering Europe", Text("Table/Description"));
         Transform infos = Page("Informations");
         Assert.Equal(4, infos.childCount);
         Transform first = infos.FindChild("2-Characteristic");
