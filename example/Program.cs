@@ -29,22 +29,16 @@ public static class Program
         AppScene.Build();
     }
 
-    /// <summary>An object by name (an active one first), or by a path of names from the top; inactive ones too.</summary>
+    /// <summary>An object by name, or by a path of names from the top or from any object's name; an active one
+    /// first, inactive ones too.</summary>
     public static GameObject Find(string name)
     {
         string[] path = name.Split('/');
-        if (path.Length > 1)
-        {
-            foreach (GameObject root in PlayerLoop.roots.ToArray().Where(r => r.name == path[0]))
-            {
-                Transform t = root.transform;
-                for (int i = 1; t != null && i < path.Length; i++) t = t.FindChild(path[i]);
-                if (t != null) return t.gameObject;
-            }
-            return null;
-        }
-        Transform[] all = PlayerLoop.roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Where(t => t.name == name).ToArray();
-        return (all.FirstOrDefault(t => t.gameObject.activeInHierarchy) ?? all.FirstOrDefault())?.gameObject;
+        GameObject[] found = PlayerLoop.roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Transform>(true))
+            .Where(t => t.name == path[0])
+            .Select(t => { for (int i = 1; t != null && i < path.Length; i++) t = t.FindChild(path[i]); return t; })
+            .Where(t => t != null).Select(t => t.gameObject).ToArray();
+        return found.FirstOrDefault(g => g.activeInHierarchy) ?? found.FirstOrDefault();
     }
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
