@@ -232,7 +232,7 @@ namespace UnityEngine
                 bool builtIn = t.Assembly == engine || t.Assembly.GetCustomAttribute<StandInAttribute>() != null;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsNotSerialized || f.IsInitOnly) continue;
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
                     if (!builtIn && (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.Name.Contains("<"))) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, builtIn, map));
                 }
@@ -255,7 +255,7 @@ namespace UnityEngine
                 foreach (object e in l) n.Add(CopyValue(e, null, builtIn, map));
                 return n;
             }
-            if (v.GetType().IsSerializable && !v.GetType().IsGenericType)
+            if (v.GetType().IsDefined(typeof(SerializableAttribute)) && !v.GetType().IsGenericType)
             {
                 object n = Activator.CreateInstance(v.GetType(), true);
                 CopyFields(v, n, v.GetType(), map);
