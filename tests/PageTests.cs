@@ -22,13 +22,9 @@ public class PageTests
     /// <summary>Runs command lines; fails on any exception the scripts log. Returns the log.</summary>
     static string Run(params string[] lines)
     {
-        TextWriter old = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try { foreach (string line in lines) Program.Run(line); }
-        finally { Console.SetOut(old); }
-        Assert.DoesNotContain("Exception:", log.ToString());
-        return log.ToString();
+        string log = Player.Log(lines);
+        Assert.DoesNotContain("Exception:", log);
+        return log;
     }
 
     static GameObject Go(string name) { return Program.Find(name); }

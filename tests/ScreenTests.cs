@@ -22,16 +22,6 @@ public class ScreenTests
 
     static T Get<T>(string name) where T : Component { return Program.Find(name).GetComponent<T>(); }
 
-    static string Log(params string[] commands)
-    {
-        TextWriter before = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try { foreach (string c in commands) Program.Run(c); }
-        finally { Console.SetOut(before); }
-        return log.ToString();
-    }
-
     float[] Ideal() { return new[] { orbit.IdealYaw, orbit.IdealPitch, orbit.IdealDistance, orbit.IdealPanOffset.magnitude }; }
 
     [Fact]
@@ -149,9 +139,9 @@ public class ScreenTests
     [Fact]
     public void WebsiteOpensTheOperatorsAddressUnlessBehindAnOverlay()
     {
-        Assert.Equal("OpenURL: http://www.satellite-operator.example/", Log("click WebsiteButton").Trim());
+        Assert.Equal("OpenURL: http://www.satellite-operator.example/", Player.Log("click WebsiteButton").Trim());
         Program.Run("click HelpButton");
-        Assert.Equal(string.Empty, Log("click WebsiteButton"));
+        Assert.Equal(string.Empty, Player.Log("click WebsiteButton"));
     }
 
     class Receiver : MonoBehaviour
@@ -202,7 +192,7 @@ public class ScreenTests
         UISprite sprite = Program.Find("CourbeBouton").GetComponentInChildren<UISprite>();
         Assert.Equal(7, curves.Length);
 
-        Log("click CourbeBouton");
+        Player.Log("click CourbeBouton");
         Assert.All(curves, r => Assert.False(r.enabled));
         Assert.True(inner.enabled);
         Assert.Equal("courbeButton", sprite.spriteName);
@@ -226,7 +216,7 @@ public class ScreenTests
     {
         Program.Run("click DepliageBouton");
         Assert.Equal("Bouton_depliant_on", Program.Find("DepliageBouton").GetComponentInChildren<UISprite>().spriteName);
-        Assert.Equal("Click", Log("click ClickTest").Trim());
+        Assert.Equal("Click", Player.Log("click ClickTest").Trim());
     }
 
     [Fact]

@@ -89,15 +89,11 @@ namespace UnityEngine
         internal static object Call(MonoBehaviour mb, string name)
         {
             MethodInfo m;
-            lock (methods)
+            if (!methods.TryGetValue((mb.GetType(), name), out m))
             {
-                if (!methods.TryGetValue((mb.GetType(), name), out m))
-                {
-                    m = null;
-                    for (Type t = mb.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                        m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                    methods[(mb.GetType(), name)] = m;
-                }
+                for (Type t = mb.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                methods[(mb.GetType(), name)] = m;
             }
             return m == null ? null : Invoke(mb, m, null);
         }
