@@ -115,6 +115,7 @@ public static class Program
                 + string.Concat(m.textures.Select(x => " " + x.Key + "=" + (x.Value == null ? "none" : x.Value.width + "x" + x.Value.height)))
                 + string.Concat(m.floats.Select(x => " " + x.Key + "=" + x.Value.ToString(CultureInfo.InvariantCulture))))) + "]";
         }
+        if (go.camera != null) s += " rect=" + go.camera.rect;
         if (go.light != null) s += " light=" + (go.light.enabled && go.activeInHierarchy ? "on" : "off");
         Console.WriteLine(s);
         foreach (Transform child in t) Show(child, depth + 1);

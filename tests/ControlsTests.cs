@@ -25,7 +25,11 @@ public class ControlsTests : IDisposable
     static GameObject Go(string name, Component parent = null)
     {
         GameObject go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent.transform;
+        if (parent == null) return go;
+        go.transform.parent = parent.transform; // a scene holds local values
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localRotation = Quaternion.identity;
+        go.transform.localScale = Vector3.one;
         return go;
     }
 
@@ -82,17 +86,20 @@ public class ControlsTests : IDisposable
     public void LoadObjPutsTheModelUnderItsNode()
     {
         Transform node = Go("OBJNode").transform;
-        node.localScale = new Vector3(2f, 2f, 2f);
+        node.localPosition = new Vector3(4f, -2f, 6f);
+        node.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         Go("Loader").AddComponent<LoadOBJ>().OBJNode = node;
         PlayerLoop.Frame();
         Transform model = node.FindChild("AB1_Com_Uplink");
         Assert.NotNull(model);
-        Near(new Vector3(2f, 2f, 2f), model.localScale);
+        Near(Vector3.one, model.localScale); // the node's world scale, kept when parented
+        Near(new Vector3(0.5f, 0f, 0f), model.localToWorldMatrix.MultiplyVector(Vector3.right));
         NoException();
     }
 
-    // A table of three closed panels (clip 100 x 20, opened 100 x 100) stacked downwards.
-    static UIRevealablePanel[] Table(out UIRevealableTable table)
+    // A table of three closed panels (clip 100 x 20, opened 100 x 100) stacked downwards, a child with no panel
+    // (Note) after the first if asked.
+    static UIRevealablePanel[] Table(out UIRevealableTable table, bool note = false)
     {
         table = Go("Table").AddComponent<UIRevealableTable>();
         table.columns = 1;
@@ -104,6 +111,7 @@ public class ControlsTests : IDisposable
             panels[i].OpenState = new Vector4(50f, -50f, 100f, 100f);
             panels[i].IsOpened = false;
             panels[i].GetComponent<TweenVector4Property>().duration = 0.2f;
+            if (i == 0 && note) Go("Note", table);
         }
         PlayerLoop.Frame();
         return panels;
@@ -114,10 +122,12 @@ public class ControlsTests : IDisposable
     [Fact]
     public void RevealableTableOpensAPanelByItsClipRangeAndMovesTheNextDown()
     {
-        UIRevealablePanel[] panels = Table(out UIRevealableTable table);
+        UIRevealablePanel[] panels = Table(out UIRevealableTable table, true);
         int repositions = 0;
         table.onReposition = () => repositions++;
         Assert.Equal(new[] { 0f, -20f, -40f }, Heights(panels));
+        Assert.Equal(new[] { "Panel0", "Panel1", "Panel2", "Note-parent" }, table.children.Select(p => p.name));
+        Assert.Equal("Note", table.children[3].transform.GetChild(0).name); // wrapped once, listed once, none skipped
 
         panels[0].RevealOrHide();
         PlayerLoop.Play(0.1f);
@@ -209,11 +219,11 @@ public class ControlsTests : IDisposable
     public void PieMenuCoastsOnWithMomentumAndSpringsBackPastTheStart()
     {
         UIPieMenu pie = Pie();
-        Spin(pie, -30f, -60f, -100f);
-        Arc(pie, 2, 80f, 170f);
+        Spin(pie, -15f, -30f, -45f);
+        Arc(pie, 1, 45f, 135f);
         PlayerLoop.Play(1f);
         float coasted = Angle(pie, 2);
-        Assert.InRange(coasted, 70f, 79.5f);
+        Assert.InRange(coasted, 135f - 75f, 135f - 55f); // a 45° drag coasts on some 60°, as with NGUI
         PlayerLoop.Play(1f);
         Arc(pie, 2, coasted, coasted + 90f);
 
@@ -372,24 +382,33 @@ public class ControlsTests : IDisposable
     [Fact]
     public void PropertyTweensDriveTheirComponentsProperty()
     {
-        GameObject go = Go("Tweened");
+        UITable table = Go("Table").AddComponent<UITable>();
+        GameObject go = Go("Tweened", table);
+        Transform next = Go("Next", table).transform;
+        next.gameObject.AddComponent<UISprite>();
+        Light light = Go("Lamp").AddComponent<Light>();
         UIDropDownListPanel dropDown = go.AddComponent<UIDropDownListPanel>();
         UISprite sprite = go.AddComponent<UISprite>();
         UIPanel panel = go.AddComponent<UIPanel>();
         TweenFloatProperty.Begin(go, 0.2f, dropDown, "Overture");
         TweenColorProperty.Begin(go, 0.2f, sprite, "color");
-        TweenVector3Property angles = TweenVector3Property.Begin(go, 0.2f, go.transform, "localEulerAngles");
-        angles.to = new Vector3(0f, 0f, 90f);
+        TweenColorProperty.Begin(light.gameObject, 0.2f, light, "color");
+        TweenVector3Property row = TweenVector3Property.Begin(go, 0.2f, go.transform, "localScale");
+        row.to = new Vector3(2f, 2f, 1f);
+        row.updateTable = true;
         TweenVector4Property.Begin(go, 0.2f, panel, "clipRange");
         PlayerLoop.Play(0.1f);
         Near(0.5f, dropDown.Overture);
         Same(new Color(0.5f, 0.5f, 0.5f, 1f), sprite.color);
-        Near(new Vector3(0f, 0f, 45f), go.transform.localEulerAngles);
+        Same(new Color(0.5f, 0.5f, 0.5f, 1f), light.color);
+        Near(new Vector3(1f, 1f, 0.5f), go.transform.localScale);
         Same(new Vector4(0.5f, 0.5f, 0.5f, 0.5f), panel.clipRange);
         PlayerLoop.Play(0.1f);
         Assert.Equal(1f, dropDown.Overture);
         Assert.Equal(Color.black, sprite.color);
-        Near(new Vector3(0f, 0f, 90f), go.transform.localEulerAngles);
+        Assert.Equal(Color.black, light.color);
+        Near(new Vector3(2f, 2f, 1f), go.transform.localScale);
+        Near(-2.5f, next.localPosition.y); // the table stacked the grown row
         Assert.Equal(Vector4.one, panel.clipRange);
         NoException();
     }

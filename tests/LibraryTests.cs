@@ -96,10 +96,10 @@ public class LibraryTests
         string s = "n".SetUnique();
         int k = int.Parse(s.Substring(2));
         Assert.Equal("n_" + (k + 1), "n".SetUnique());
-        string big = "n_" + (k + 100);
-        Assert.EndsWith((k + 100).ToString(), big.SetUnique(false));
-        Assert.EndsWith((k + 101).ToString(), big.SetUnique(false));
-        Assert.EndsWith((k + 102).ToString(), "n_x".SetUnique(false));
+        string big = "dl_beam_" + (k + 100);
+        Assert.Equal(big, big.SetUnique(false)); // the parts before the id in their order
+        Assert.Equal("dl_beam_" + (k + 101), big.SetUnique(false));
+        Assert.Equal("n_" + (k + 102), "n_x".SetUnique(false));
     }
 
     [Fact]

@@ -106,13 +106,13 @@ public class ScreenTests
     public void ViewportLeavesTheLeftAndBottomMenusFree()
     {
         Camera camera = Program.Find("EarthCamera").camera;
-        Assert.Equal(new Rect(332f / 1024f, 40f / 768f, 1f - 332f / 1024f, 1f - 40f / 768f), camera.rect);
+        Assert.Equal(new Rect(332f / 1024f, 39f / 768f, 1f - 332f / 1024f, 1f - 39f / 768f), camera.rect);
         Program.Run("screen 800 600");
         Program.Run("wait 0.02");
         Assert.Equal(1f - 332f / 1024f, camera.rect.width);
         Get<CameraZoneScale>("EarthCamera").RescaleNow = true;
         Program.Run("wait 0.02");
-        Assert.Equal(new Rect(332f / 800f, 40f / 600f, 1f - 332f / 800f, 1f - 40f / 600f), camera.rect);
+        Assert.Equal(new Rect(332f / 800f, 39f / 600f, 1f - 332f / 800f, 1f - 39f / 600f), camera.rect);
     }
 
     static bool[] Overlays()
@@ -157,8 +157,13 @@ public class ScreenTests
         GameObject item = new GameObject("Item");
         item.transform.parent = Program.Find("ScrollContent").transform;
         Receiver receiver = item.AddComponent<Receiver>();
+        GameObject hidden = new GameObject("Hidden");
+        hidden.transform.parent = item.transform;
+        Receiver inactive = hidden.AddComponent<Receiver>();
+        hidden.active = false;
         Program.Run("click ResetButton");
         Assert.Equal(new[] { "Deplier False", "Cache", "Deplier True" }, receiver.calls);
+        Assert.Empty(inactive.calls); // messages reach active objects only
         Program.Run("click CreditButton");
         Program.Run("click ResetButton");
         Assert.Equal(3, receiver.calls.Count);

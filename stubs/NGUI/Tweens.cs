@@ -206,11 +206,13 @@ public static class NGUIMath
         return Mathf.Lerp(from, to, 1f - Mathf.Exp(-strength * deltaTime));
     }
 
-    /// <summary>Slows the velocity down; gives back the distance travelled this step.</summary>
+    /// <summary>Slows the velocity (a distance per frame at 60 frames a second) continuously at strength per second;
+    /// gives back the distance that it covers in deltaTime.</summary>
     public static Vector3 SpringDampen(ref Vector3 velocity, float strength, float deltaTime)
     {
-        Vector3 offset = velocity * deltaTime;
-        velocity *= Mathf.Exp(-strength * deltaTime);
+        float slowing = Mathf.Exp(-strength * deltaTime);
+        Vector3 offset = velocity * (60f * (1f - slowing) / strength);
+        velocity *= slowing;
         return offset;
     }
 }

@@ -7,9 +7,9 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-        public float fieldOfView = 60f;
+        public float fieldOfView { get; set; } = 60f;
         public bool orthographic;
-        public float orthographicSize = 1f;
+        public float orthographicSize { get; set; } = 1f;
 
         /// <summary>The first enabled camera on an active object.</summary>
         public static Camera main
@@ -53,8 +53,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
-        public Vector3 size = Vector3.one;
+        public Vector3 center { get; set; } = Vector3.zero;
+        public Vector3 size { get; set; } = Vector3.one;
         public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
 
         /// <summary>The ray against the box, in the box's space, the hit given back in world space.</summary>

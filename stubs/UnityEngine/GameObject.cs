@@ -113,7 +113,7 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool any = false;
-            foreach (GameObject g in Subtree()) any |= g.Deliver(methodName, value);
+            foreach (GameObject g in Subtree()) if (g.activeInHierarchy) any |= g.Deliver(methodName, value);
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }

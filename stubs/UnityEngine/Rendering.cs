@@ -215,12 +215,12 @@ namespace UnityEngine
     {
         public Font font;
         public string text = string.Empty;
-        public float offsetZ;
-        public float characterSize = 1f;
+        public float offsetZ { get; set; }
+        public float characterSize { get; set; } = 1f;
     }
 
     public sealed class Light : Behaviour
     {
-        public Color color = Color.white;
+        public Color color { get; set; } = Color.white;
     }
 }

@@ -7,18 +7,21 @@ namespace UnityEngine
 {
     public class Transform : Component, IEnumerable
     {
-        public Vector3 localPosition = Vector3.zero;
-        public Quaternion localRotation = Quaternion.identity;
-        public Vector3 localScale = Vector3.one;
+        public Vector3 localPosition { get; set; } = Vector3.zero;
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
         internal Transform parentInternal;
         internal List<Transform> children = new List<Transform>();
 
+        /// <summary>Setting it keeps the world position, rotation and scale; the local values change to match.</summary>
         public Transform parent
         {
             get { return parentInternal; }
             set
             {
                 if (parentInternal == value) return;
+                Vector3 worldPosition = position, worldScale = lossyScale;
+                Quaternion worldRotation = rotation;
                 PlayerLoop.ChangeActivity(gameObject, () =>
                 {
                     if (parentInternal != null) parentInternal.children.Remove(this);
@@ -27,8 +30,15 @@ namespace UnityEngine
                     if (value != null) value.children.Add(this);
                     else if (!gameObject.isAsset) PlayerLoop.roots.Add(gameObject);
                 });
+                position = worldPosition;
+                rotation = worldRotation;
+                Vector3 s = value == null ? Vector3.one : value.lossyScale;
+                localScale = new Vector3(Ratio(worldScale.x, s.x), Ratio(worldScale.y, s.y), Ratio(worldScale.z, s.z));
             }
         }
+        static float Ratio(float world, float parent) { return parent == 0f ? world : world / parent; }
+        /// <summary>The world scale: the local scales multiplied up the parents.</summary>
+        Vector3 lossyScale { get { return parentInternal == null ? localScale : Vector3.Scale(parentInternal.lossyScale, localScale); } }
 
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Matrix4x4 localToWorldMatrix

@@ -293,8 +293,8 @@ public static class UtilsExt
             }
 
             v = string.Empty;
-            for (int n = ss.Length - 2; n >= 0; n--)
-                v += ((n == 0) ? string.Empty : "_") + ss[n].ToString();
+            for (int n = 0; n <= ss.Length - 2; n++)
+                v += ss[n].ToString() + "_";
             v += id;
         }
         else

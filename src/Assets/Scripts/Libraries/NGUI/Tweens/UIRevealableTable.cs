@@ -71,6 +71,7 @@ public class UIRevealableTable : MonoBehaviour
                             panel = go.AddComponent<UIRevealablePanel>();
 
                             child.parent = go.transform;
+                            --i; continue; // the wrapper, now last, is listed when the loop reaches it
                         }
 
 						mChildren.Add(panel);
