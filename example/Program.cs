@@ -115,7 +115,7 @@ public static class Program
                 + string.Concat(m.textures.Select(x => " " + x.Key + "=" + (x.Value == null ? "none" : x.Value.width + "x" + x.Value.height)))
                 + string.Concat(m.floats.Select(x => " " + x.Key + "=" + x.Value.ToString(CultureInfo.InvariantCulture))))) + "]";
         }
-        if (go.camera != null) s += " rect=" + go.camera.rect;
+        if (go.camera is Camera c) s += string.Format(CultureInfo.InvariantCulture, " rect=({0:0.####}, {1:0.####}, {2:0.####}, {3:0.####})", c.rect.x, c.rect.y, c.rect.width, c.rect.height);
         if (go.light != null) s += " light=" + (go.light.enabled && go.activeInHierarchy ? "on" : "off");
         Console.WriteLine(s);
         foreach (Transform child in t) Show(child, depth + 1);
