@@ -29,11 +29,11 @@ namespace UnityEngine
                     parentInternal = value;
                     if (value != null) value.children.Add(this);
                     else if (!gameObject.isAsset) PlayerLoop.roots.Add(gameObject);
+                    position = worldPosition;
+                    rotation = worldRotation;
+                    Vector3 s = value == null ? Vector3.one : value.lossyScale;
+                    localScale = new Vector3(Ratio(worldScale.x, s.x), Ratio(worldScale.y, s.y), Ratio(worldScale.z, s.z));
                 });
-                position = worldPosition;
-                rotation = worldRotation;
-                Vector3 s = value == null ? Vector3.one : value.lossyScale;
-                localScale = new Vector3(Ratio(worldScale.x, s.x), Ratio(worldScale.y, s.y), Ratio(worldScale.z, s.z));
             }
         }
         static float Ratio(float world, float parent) { return parent == 0f ? world : world / parent; }
