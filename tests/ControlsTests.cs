@@ -212,6 +212,19 @@ public class ControlsTests : IDisposable
         Arc(pie, 5, -90f);
         Spin(pie, -20f, -40f);
         Arc(pie, 0, -40f, 50f, 140f);
+
+        // Fewer items for a while, then all again: the configured three come back; a single item sits at the start.
+        pie = Pie();
+        Transform[] items = pie.transform.Cast<Transform>().ToArray();
+        foreach (Transform item in items.Skip(2)) item.gameObject.active = false;
+        pie.Reposition();
+        Arc(pie, 0, 0f, 180f);
+        foreach (Transform item in items.Skip(2)) item.gameObject.active = true;
+        pie.Reposition();
+        Arc(pie, 0, 0f, 90f, 180f);
+        foreach (Transform item in items.Skip(1)) item.gameObject.active = false;
+        pie.Reposition();
+        Arc(pie, 0, 0f);
         NoException();
     }
 

@@ -30,14 +30,14 @@ public class LibraryTests
     static void Near(Vector3 a, Vector3 b) { Assert.True((a - b).magnitude < 1e-4f, a + " vs " + b); }
 
     [Fact]
-    public void FleetSavesLoadsAndReadsContentWithBom()
+    public void FleetSavesLoadsAndReadsContentWithOrWithoutBom()
     {
         var sat = new Satellite { Longitude = 7f, Informations = new Identity { Title = "SATA" } };
         var fleet = new Fleet { Name = "F", Version = "2", Services = new[] { new Service { Name = "TV" } },
             SatelliteGroups = new[] { new Fleet.SatelliteCollection { Name = "G", Satellites = new[] { sat } } } };
         string path = Path.Combine(dir, "f.cvz");
         fleet.Save(path);
-        foreach (Fleet f in new[] { Fleet.Load(path), Fleet.LoadFromContent("\uFEFF" + File.ReadAllText(path)) })
+        foreach (Fleet f in new[] { Fleet.Load(path), Fleet.LoadFromContent("\uFEFF" + File.ReadAllText(path)), Fleet.LoadFromContent(File.ReadAllText(path)) })
         {
             Assert.Equal("F 2 TV", f.Name + " " + f.Version + " " + f.Services[0].Name);
             Assert.Equal(fleet.Services[0].ID, f.Services[0].ID);
@@ -150,6 +150,8 @@ public class LibraryTests
         Matrix4x4 m = Matrix4x4.TRS(new Vector3(1, 2, 3), r, Vector3.one);
         Near(new Vector3(1, 2, 3), m.GetPosition());
         Assert.True(Quaternion.Angle(r, m.GetRotation()) < 0.01f);
+        Quaternion half = Quaternion.AngleAxis(180f, new Vector3(1, -1, 0));
+        Assert.True(Quaternion.Angle(half, Matrix4x4.TRS(Vector3.zero, half, Vector3.one).GetRotation()) < 0.01f);
         Near(new Vector3(2, 3, 4), Matrix4x4.TRS(Vector3.zero, r, new Vector3(2, 3, 4)).GetScale());
         Matrix4x4 n = m;
         n.Negate();
@@ -243,7 +245,8 @@ public class LibraryTests
         Assert.Equal(new[] { "first", "second", "loaded 2" }, log);
 
         PlayerLoop.Clear();
-        Assert.True(UnityConnector.isInited());
+        Assert.False(UnityConnector.isInited());
+        UnityConnector.doInCoroutine(Steps(log));
         Assert.NotNull(PlayerLoop.roots.Single(g => g.name == "UnityConnector").GetComponent<UnityConnector>());
     }
 

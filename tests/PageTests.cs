@@ -115,11 +115,12 @@ public class PageTests
     }
 
     /// <summary>Writes a GXT text into the data folder and lets a GXTcurve read it, as CurvesManager does.</summary>
-    static (GameObject curve, string log) Read(string name, string text)
+    static (GameObject curve, string log) Read(string name, string text, bool mode2D = false)
     {
         File.WriteAllText(Path.Combine(SatellitesListManager.defaultDataPath, SatellitesListManager.dataxmlFolderName, name + ".gxt"), text);
         CurvesManager.Instance.LoadGXTcurve(new Coverage { GxtPath = name + ".gxt" });
         GameObject curve = Go("CurvesManager/" + name);
+        curve.GetComponent<GXTcurve>().Mode2D = mode2D;
         curve.active = true;
         return (curve, Run("wait 0.02"));
     }
@@ -180,6 +181,11 @@ public class PageTests
         Assert.InRange(line.Count, 4 + 44, 4 + 47);
         Assert.Equal(line[0], line[line.Count - 1]);
         Assert.All(line.Skip(3), p => Assert.Equal(1f, p.magnitude, 3));
+
+        // In 2D mode the contour is read flat (longitude / 180, latitude / 90): its labels and mesh are built as in 3D.
+        (curve, log) = Read("flat", string.Join("\n", Valid), true);
+        Assert.Equal(new[] { "-1.5 dB/K", "2 dB/K" }, Labels(curve));
+        Assert.True(curve.GetComponent<MeshFilter>().mesh.vertices.Length > 0);
     }
 
     [Fact]

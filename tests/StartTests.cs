@@ -33,6 +33,24 @@ public class StartTests
     }
 
     [Fact]
+    public void NextLaunchKeepsTheInstalledDatabaseAndData()
+    {
+        Program.Run("wait 1");
+        string kept = Path.Combine(data, "coverage_zones_data", "kept");
+        File.WriteAllText(kept, string.Empty);
+        foreach (GameObject root in PlayerLoop.roots.ToArray()) UnityEngine.Object.Destroy(root);
+        PlayerLoop.Frame();
+        int from = log.ToString().Length;
+        Program.Start(data);
+        Program.Run("wait 1");
+        string next = log.ToString().Substring(from);
+        Assert.DoesNotContain("INSTALL", next);
+        Assert.DoesNotContain("Exception", next);
+        Assert.True(File.Exists(kept));
+        Assert.Equal(3, Program.Find("DisplayList").GetComponentsInChildren<SatelliteButton>().Length);
+    }
+
+    [Fact]
     public void ListShowsGroupsSatellitesAndCurves()
     {
         Program.Run("wait 1");

@@ -149,6 +149,7 @@ public class CurvesManager : MonoBehaviour
 					int nbMat = ZonesSphere.renderer.materials.Length;
 					if(nbMat == 1){
 						tabMat = new Material[0];
+						Destroy(ZonesSphere.renderer.materials[0]);
 						Destroy(this.mCachedTexture[curvedisplayname]);
 						this.mCachedTexture.Remove(curvedisplayname);
 					}			
@@ -168,6 +169,7 @@ public class CurvesManager : MonoBehaviour
 							tabMat[j-1] = ZonesSphere.renderer.materials[j];
 						}
 
+						Destroy(ZonesSphere.renderer.materials[lDeleteIndex]);
 						Destroy(this.mCachedTexture[curvedisplayname]);
 						this.mCachedTexture.Remove(curvedisplayname);
 
@@ -195,6 +197,7 @@ public class CurvesManager : MonoBehaviour
 
 		pTexture.LoadImage(bindata);
 		pTexture.wrapMode = TextureWrapMode.Clamp;
+		fileStream.Close();
 		fileStream = null;
 		bindata = null;
 	}

@@ -36,7 +36,7 @@ public class UnityConnector : MonoBehaviour {
         if(_PIPE == null) {
             PIPE = unityPipeBase.AddComponent<UnityConnector>(); }
     }
-    public static bool isInited() { return PIPE != null; }
+    public static bool isInited() { return _PIPE != null; }
     
 	//---------------------------- Paralleles Loads ----------------------------
 

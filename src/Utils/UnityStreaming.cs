@@ -41,12 +41,14 @@ namespace Utils.IO
             if (www.error != null)
             {
                 if (onError != null) onError(this, www.error);
+                else Debug.LogError(url + " : " + www.error);
             }
             else
             {
                 fileContent = www.bytes;
                 if (onLoaded != null) onLoaded(this);
             }
+            www.Dispose();
         }
     }
 

@@ -116,6 +116,8 @@ namespace UnityEngine
         public byte[] bytes { get; private set; }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public string error { get; private set; }
+        /// <summary>The load is read whole when made: nothing is left to release.</summary>
+        public void Dispose() { }
     }
 
     public static class GUILayout

@@ -163,7 +163,7 @@ public class CameraManipulation : InteractionZone {
 	void  FingerGestures_OnPinchMove ( Vector2 fingerPos1 , Vector2 fingerPos2 , float delta  )
 	{
 		if(hasOverlay == false){
-			if (Input.mousePosition.x > largueurBandeBleu && Input.mousePosition.y > 42){
+			if (Input.mousePosition.x > largueurBandeBleu && Input.mousePosition.y > hauteurBandeGrise){
 				if (allowPinchZoom){
 							IdealDistance -= delta * pinchZoomSensitivity;
 						}

@@ -55,10 +55,9 @@ public class TweenVector3Property: UITweener
 				if (mTable == null)
 				{
 					updateTable = false;
-					return;
 				}
 			}
-			mTable.repositionNow = true;
+			if (mTable != null) mTable.repositionNow = true;
 		}
 
 		if (updateRevealableTable)

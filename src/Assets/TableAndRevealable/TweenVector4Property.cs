@@ -55,10 +55,9 @@ public class TweenVector4Property: UITweener
 				if (mTable == null)
 				{
 					updateTable = false;
-					return;
 				}
 			}
-			mTable.repositionNow = true;
+			if (mTable != null) mTable.repositionNow = true;
 		}
 
 		if (updateRevealableTable)

@@ -50,6 +50,7 @@ public class UIButtonSprite : MonoBehaviour {
 		{
 			Target = GetComponentInChildren<UISprite>();
 		}
+		OnEnable();
 	}
 
     void OnHover(bool isOver)

@@ -98,6 +98,8 @@ public class UIPieMenu : IgnoreTimeScale
 	
 	int mItemStart;
 
+	int mNbVisible;
+
     private float mArc;
 
 	Vector3 mLast;
@@ -121,13 +123,13 @@ public class UIPieMenu : IgnoreTimeScale
 				if (value < 0)
 				{								
 					++mItemStart;
-					mItemStart = mItemStart % children.Count;
+					mItemStart = mItemStart % Mathf.Max(1, children.Count);
 					mDeltaStart = mStepPie + value;
 				}
 				else if (value > mStepPie)
 				{
 					--mItemStart;
-					mItemStart = mItemStart % children.Count;
+					mItemStart = mItemStart % Mathf.Max(1, children.Count);
 					mDeltaStart = value - mStepPie;
 				}
 				else 
@@ -215,11 +217,11 @@ public class UIPieMenu : IgnoreTimeScale
 		// Calculate what's the max of item we can have given the Radius of each item
 		int nbItemMax = Mathf.FloorToInt(Mathf.Abs(mArc) / AngleItem);
 
-		NbVisibleItem = Mathf.Min(NbVisibleItem, nbItemMax);
-		NbVisibleItem = Mathf.Min(NbVisibleItem, children.Count);
-		NbVisibleItem = Mathf.Max(1, NbVisibleItem);
+		mNbVisible = Mathf.Min(NbVisibleItem, nbItemMax);
+		mNbVisible = Mathf.Min(mNbVisible, children.Count);
+		mNbVisible = Mathf.Max(1, mNbVisible);
 
-        mStepPie = mArc / (NbVisibleItem-1);
+        mStepPie = mArc / Mathf.Max(1, mNbVisible - 1);
     }
 	
 	void RepositionVariableSize (List<UIPieMenuItem> children)
@@ -233,7 +235,7 @@ public class UIPieMenu : IgnoreTimeScale
 		}
 
 		int current_index = mItemStart - 1;
-		for (int i = 0; i < NbVisibleItem + 1; ++i)
+		for (int i = 0; i < mNbVisible + 1; ++i)
 		{
 			current_index += children.Count;
 			current_index %= children.Count;

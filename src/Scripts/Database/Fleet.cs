@@ -66,7 +66,7 @@ namespace CoverageDataManager.Core.Database
 		{
 			XmlSerializer xmlSerializer = new XmlSerializer(typeof(Fleet));
 			StringReader reader = new StringReader(content);
-			reader.Read();
+			if (reader.Peek() == 0xFEFF) reader.Read();
 			XmlReaderSettings readerSettings = new XmlReaderSettings();
 			readerSettings.XmlResolver = null;
 			using (XmlReader xmlReader = XmlReader.Create(reader, readerSettings))

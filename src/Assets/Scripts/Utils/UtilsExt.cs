@@ -386,6 +386,8 @@ public static class UtilsExt
 
     public static Quaternion GetRotation(this Matrix4x4 matrix)
     {
+        if (matrix.m00 + matrix.m11 + matrix.m22 <= 0.0f)
+            return Quaternion.LookRotation(new Vector3(matrix.m02, matrix.m12, matrix.m22), new Vector3(matrix.m01, matrix.m11, matrix.m21));
         float w = Mathf.Sqrt(1.0f + matrix.m00 + matrix.m11 + matrix.m22) / 2.0f;
         float w4 = (4.0f * w);
         float x = (matrix.m21 - matrix.m12) / w4;

@@ -38,7 +38,7 @@ public class GXTcurve:MonoBehaviour
             {
                 return -1;
             }
-            return 1;
+            return x.Point.y > y.Point.y ? 1 : 0;
         }
     }
     public class LabelPosition
@@ -530,6 +530,7 @@ public class GXTcurve:MonoBehaviour
                     X = lat / 180.0f;
                     Y = lon / 90.0f;
                     lLineVec.Add(new Vector3(X, Y, Z));              
+                    lLineVecProj.Add(new Vector2(X, Y));
                 } 
                 else
                 {
@@ -1308,6 +1309,8 @@ public class GXTcurve:MonoBehaviour
     
     public static Quaternion GetRotation(Matrix4x4 matrix)
     {
+        if (matrix.m00 + matrix.m11 + matrix.m22 <= 0f)
+            return Quaternion.LookRotation(new Vector3(matrix.m02, matrix.m12, matrix.m22), new Vector3(matrix.m01, matrix.m11, matrix.m21));
         float qw = Mathf.Sqrt(1f + matrix.m00 + matrix.m11 + matrix.m22) / 2;
         float w = 4 * qw;
         float qx = (matrix.m21 - matrix.m12) / w;

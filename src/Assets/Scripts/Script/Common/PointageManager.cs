@@ -27,6 +27,7 @@ public class PointageManager : MonoBehaviour {
 		Vector3 pos2 = UICamera.currentCamera.WorldToScreenPoint(this.transform.position);
 		
 		pos1.z = 0;
+		pos2.z = 0;
 		Vector3 direction = pos1 - pos2;
 		float angle = Vector3.Angle(mDirection,direction);
 		Vector3 cross = Vector3.Cross(mDirection,direction);

@@ -49,7 +49,7 @@ public class SatellitesListManager : MonoBehaviour
         Debug.Log("███SatellitesListManager███ Start()");
         defaultDataPath = Application.persistentDataPath;
         Debug.Log("Data Path : " + defaultDataPath);
-        PlayerPrefs.DeleteAll();
+        if (DEBUG) { PlayerPrefs.DeleteAll(); }
         
         int firstLaunch = PlayerPrefs.GetInt("FirstLaunch");
 
