@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 22-29: the controls the app scene does not hold, built as a scene would hold them and run through the
+// The controls the app scene does not hold, built as a scene would hold them and run through the
 // player loop and the messages a player's input sends.
 public class ControlsTests : IDisposable
 {

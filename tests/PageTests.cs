@@ -6,7 +6,8 @@ using CoverageDataManager.Core.Database;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4 to 11 (shared/JOBS.md), run through the example's scene as a player would.
+// The satellite page, the coverages and their curves, the reset and the display toggles, run through the example's
+// scene as a player would.
 public class PageTests
 {
     readonly string dir = Directory.CreateTempSubdirectory("page").FullName;

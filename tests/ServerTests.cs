@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
-// Job 2: the update from the content server. The server here is the folder tests/data as a file:// address
+// The update from the content server. The server here is the folder tests/data as a file:// address
 // (coverage_zones.cvz of version 2.0 and coverage_zones_data/), read by the same WWW loads as an http:// one.
 public class ServerTests : IDisposable
 {
