@@ -12,7 +12,7 @@ public class CurvesManager : MonoBehaviour
 
 	bool mCurvesEnabled;
 	bool mZonesEnabled;
-	bool mIsDisplayingCurve;
+	bool mIsDisplayingLabels;
 	
 	public Font FontLabel;
 	public Material CurveMaterial;
@@ -43,7 +43,7 @@ public class CurvesManager : MonoBehaviour
 
 	public bool IsDisplayingLabels
 	{
-		get { return mIsDisplayingCurve; }
+		get { return mIsDisplayingLabels; }
 	}
 
 	public static CurvesManager Instance
@@ -76,7 +76,7 @@ public class CurvesManager : MonoBehaviour
 	
 	void Start () 
 	{
-		this.mIsDisplayingCurve = true;
+		this.mIsDisplayingLabels = true;
 		this.mCurvesEnabled = true;
 		this.mZonesEnabled = true;
 		this.mCachedTexture = new Dictionary<string, Texture2D>();
@@ -115,10 +115,8 @@ public class CurvesManager : MonoBehaviour
 
 		Transform lChild = this.transform.FindChild(curvename);
 			NGUITools.SetActive(lChild.gameObject,pActive);
-			string currPath = SatellitesListManager.defaultDataPath + "/"+SatellitesListManager.dataxmlFolderName + "/";
 			Debug.Log ("SatellitesListManager.defaultDataPath IS :   " + SatellitesListManager.defaultDataPath + "/coverage_zones.cvz");
-			string currFilePath = string.Empty;
-			currFilePath = Path.Combine (SatellitesListManager.defaultDataPath,SatellitesListManager.dataxmlFolderName + "/"+curvedisplayname);
+			string currFilePath = Path.Combine (SatellitesListManager.defaultDataPath,SatellitesListManager.dataxmlFolderName + "/"+curvedisplayname);
 			Debug.Log(currFilePath);
 			if (!File.Exists(currFilePath)) {
 	            yield break;
@@ -180,8 +178,7 @@ public class CurvesManager : MonoBehaviour
 
 	void LoadTexture(string pTexturePath,Texture2D pTexture)
 	{
-		var pngFileName = pTexturePath;
-		System.IO.FileStream fileStream = new System.IO.FileStream( pngFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+		System.IO.FileStream fileStream = new System.IO.FileStream( pTexturePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 		byte[] bindata = new byte[fileStream.Length];
 		int bytesToRead = (int) fileStream.Length;
 		int bytesRead = 0;
@@ -212,7 +209,7 @@ public class CurvesManager : MonoBehaviour
 			if(child.gameObject.active == true)
 				for(int j = 0; j < child.childCount; j++)
 				{
-					NGUITools.SetActive(child.GetChild(j).gameObject, mIsDisplayingCurve);
+					NGUITools.SetActive(child.GetChild(j).gameObject, mIsDisplayingLabels);
 				}
 		}
 	}
@@ -237,7 +234,7 @@ public class CurvesManager : MonoBehaviour
 	/// </summary>
 	private void ToggleLabelCurve()
 	{
-		this.mIsDisplayingCurve = !this.mIsDisplayingCurve;
+		this.mIsDisplayingLabels = !this.mIsDisplayingLabels;
 		DisplayLabelCurve();
 	}
 	

@@ -52,7 +52,7 @@ public class UnityConnector : MonoBehaviour {
     
     void Awake()
     {
-        DontDestroyOnLoad(base.gameObject);
+        DontDestroyOnLoad(gameObject);
     }
     
     public void startLoad(UnityStreaming dl)

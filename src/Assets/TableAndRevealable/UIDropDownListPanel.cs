@@ -112,13 +112,13 @@ public class UIDropDownListPanel : MonoBehaviour
 	/// <param name="pChildren">children.</param>
 	void RepositionVariableSize (List<Transform> pChildren)
 	{
-		float totalItemsHeight = 1.0f / (float)pChildren.Count;
+		float totalItemsHeight = 1.0f / pChildren.Count;
 		
 
 		float currentOverture = mOverture / totalItemsHeight;
 		// fully opened items	
 		int nbFullItems = Mathf.FloorToInt (currentOverture);
-		currentOverture = currentOverture - (float)nbFullItems;	
+		currentOverture = currentOverture - nbFullItems;	
 		
 		float current_position = padding.y;
 		

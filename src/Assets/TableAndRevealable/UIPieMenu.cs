@@ -190,12 +190,12 @@ public class UIPieMenu : IgnoreTimeScale
 				for (int i = 0; i < myTrans.childCount; ++i)
 				{
 					Transform child = myTrans.GetChild(i);
-					UIPieMenuItem pieMenu = child.gameObject.GetComponent<UIPieMenuItem>();
+					UIPieMenuItem item = child.gameObject.GetComponent<UIPieMenuItem>();
 					if (child)
 					{
 						if (! HideInactive || child.gameObject.active)
 						{
-                        	if (pieMenu != null) mChildren.Add(pieMenu);
+                        	if (item != null) mChildren.Add(item);
 						}
 					}
 				}

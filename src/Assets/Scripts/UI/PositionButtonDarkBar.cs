@@ -12,8 +12,7 @@ public class PositionButtonDarkBar : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        float tmp = darkBar.transform.localPosition.x;
-        float tmp2 = darkBar.transform.localScale.x;
-        catalogButton.transform.localPosition = new Vector3(tmp - 8f, catalogButton.transform.localPosition.y, 0);
+        float darkBarX = darkBar.transform.localPosition.x;
+        catalogButton.transform.localPosition = new Vector3(darkBarX - 8f, catalogButton.transform.localPosition.y, 0);
 	}
 }

@@ -483,7 +483,7 @@ public static class UtilsExt
         //create the circle to extrude
         Vector3[] baseVertice = new Vector3[sectionNbPoints + 1];
         Vector2[] baseUV = new Vector2[baseVertice.Length];
-        float angle = Mathf.PI * 2.0f / (float)sectionNbPoints;
+        float angle = Mathf.PI * 2.0f / sectionNbPoints;
         float currentAngle = 0.0f;
         for (int i = 0; i < sectionNbPoints; i++)
         {
@@ -555,7 +555,7 @@ public static class UtilsExt
         for (int i = 0; i < extrusionSteps; i++)
         {
             Matrix4x4 m = extrusion[i];
-            float currentV = (float)i / (float)extrusionPathCount;
+            float currentV = (float)i / extrusionPathCount;
             for (int j = 0; j < inputVerticesLength; j++)
             {
                 vertices[vertexIndex] = m.MultiplyPoint(inputVertices[j]);

@@ -17,11 +17,11 @@ public class InfoLabel : UIDropDownItem
     {
         Label.text = pSatAttr.Label + " : ";
         Value.text = pSatAttr.Value;
-        Bounds tmp = NGUIMath.CalculateRelativeWidgetBounds(Label.transform);
-        Vector3 tmp2 = Value.transform.localPosition;
+        Bounds labelBounds = NGUIMath.CalculateRelativeWidgetBounds(Label.transform);
+        Vector3 valuePosition = Value.transform.localPosition;
 
-        tmp2.x = (tmp.size.x * Label.transform.localScale.x + Label.transform.localPosition.x);
-        Value.transform.localPosition = tmp2;
+        valuePosition.x = (labelBounds.size.x * Label.transform.localScale.x + Label.transform.localPosition.x);
+        Value.transform.localPosition = valuePosition;
     }
 
     public override int UpdateDepth(int startDepth)

@@ -63,7 +63,7 @@ public class GXTcurve:MonoBehaviour
             mCenter += normal * 0.01f;
             
             Matrix4x4 translation = Matrix4x4.TRS(mCenter, Quaternion.identity, Vector3.one);
-            Matrix4x4 rotation = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler((180/Mathf.PI) * (-Mathf.Sign(pCenter.y) * alpha), -pAngle, 0), Vector3.one);
+            Matrix4x4 rotation = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(Mathf.Rad2Deg * (-Mathf.Sign(pCenter.y) * alpha), -pAngle, 0), Vector3.one);
             mTransform = pProjection * translation *  rotation;
             
             
@@ -507,13 +507,13 @@ public class GXTcurve:MonoBehaviour
             
             Vector2 first = Vector2.zero;
             Vector2 last = Vector2.zero;
-            for(int curveId = 0; curveId < lNumberPoints; ++curveId)
+            for(int pointId = 0; pointId < lNumberPoints; ++pointId)
             {
                 //pi = lat,long;
                 lSubLines = lLines[lLinesIndex++].Split(lEq);
-                if(lSubLines[0] != ("p" + (curveId + 1)))
+                if(lSubLines[0] != ("p" + (pointId + 1)))
                 {
-                    Debug.LogError("[GXT Reader] Wrong format -- [C" + (curveId + 1) + "]/gain subpart expected ");
+                    Debug.LogError("[GXT Reader] Wrong format -- [C" + (pointId + 1) + "]/gain subpart expected ");
                     return false;
                 }
                 lSubLines = lSubLines[1].Split(lEndstatement);
@@ -541,9 +541,9 @@ public class GXTcurve:MonoBehaviour
                     Vector3 projectedPoint = projectionMatrix.inverse.MultiplyPoint(lOrigin);
                     Vector2 p = new Vector2(projectedPoint.x, projectedPoint.y);
                     
-                    if(curveId == 0)
+                    if(pointId == 0)
                         first = p;
-                    if(curveId == lNumberPoints - 1)
+                    if(pointId == lNumberPoints - 1)
                         last = p;
                     
                     lLineVecProj.Add(p);
@@ -624,18 +624,18 @@ public class GXTcurve:MonoBehaviour
                                     }
                                     else
                                     {
-                                        List<MeridianIntersectionData> list = new List<MeridianIntersectionData>();
-                                        list.Add(data);
-                                        lIntersectionsCurve.Add(k, list);
+                                        List<MeridianIntersectionData> lCurveData = new List<MeridianIntersectionData>();
+                                        lCurveData.Add(data);
+                                        lIntersectionsCurve.Add(k, lCurveData);
                                     }
                                 }
                             }
                             else
                             {
                                 
-                                List<MeridianIntersectionData> list = new List<MeridianIntersectionData>();
-                                list.Add(data);
-                                lIntersectionsMeridian.Add(data.Meridian, list);
+                                List<MeridianIntersectionData> lMeridianData = new List<MeridianIntersectionData>();
+                                lMeridianData.Add(data);
+                                lIntersectionsMeridian.Add(data.Meridian, lMeridianData);
                                 
                                 if(lIntersectionsCurve.ContainsKey(k))
                                 {
@@ -643,9 +643,9 @@ public class GXTcurve:MonoBehaviour
                                 }
                                 else
                                 {
-                                    List<MeridianIntersectionData> list1 = new List<MeridianIntersectionData>();
-                                    list1.Add(data);
-                                    lIntersectionsCurve.Add(k, list1);
+                                    List<MeridianIntersectionData> lCurveData = new List<MeridianIntersectionData>();
+                                    lCurveData.Add(data);
+                                    lIntersectionsCurve.Add(k, lCurveData);
                                 }
                             }
                         }
@@ -884,7 +884,7 @@ public class GXTcurve:MonoBehaviour
         {
             for(int t = 0; t < numberOfPoints; ++t)
             {
-                float tValue = (float)t / (float)numberOfPoints;
+                float tValue = (float)t / numberOfPoints;
                 lSmoothCurve.Add(Bezier4v(lControls[i], lControls[i + 1], lControls[i + 2], lControls[i + 3], tValue));
             }
         }
@@ -1254,7 +1254,7 @@ public class GXTcurve:MonoBehaviour
         int vertIDx = 0;
         for(int currentVerticesID = 0; currentVerticesID < verticesLength; ++currentVerticesID){
             Matrix4x4 matrix = extrusion[currentVerticesID];
-            float zCoordinate = (float)currentVerticesID / (float)segmentsCount;
+            float zCoordinate = (float)currentVerticesID / segmentsCount;
             for(int index = 0; index < inputVertices.Length; ++index){
                 vertices[vertIDx] = matrix.MultiplyPoint(inputVertices[index]);
                 uvs[vertIDx] = new Vector2(inputUV[index].x, zCoordinate);
@@ -1278,9 +1278,9 @@ public class GXTcurve:MonoBehaviour
         
         if (invertFaces){
             for (int i1 = 0; i1 < triangleIndices.Length / 3; i1++){
-                int num6 = triangleIndices[i1 * 3];
+                int firstIndex = triangleIndices[i1 * 3];
                 triangleIndices[i1 * 3] = triangleIndices[(i1 * 3) + 1];
-                triangleIndices[(i1 * 3) + 1] = num6;
+                triangleIndices[(i1 * 3) + 1] = firstIndex;
             }
         }
     

@@ -7,8 +7,7 @@ public class LoadOBJ : MonoBehaviour
     void Start()
     {
         GameObject RealOBJ = (GameObject)Instantiate(Resources.Load("OBJ/AB1_Com_Uplink"));
-        string newname = "AB1_Com_Uplink";
-        RealOBJ.name = newname;
+        RealOBJ.name = "AB1_Com_Uplink";
         RealOBJ.transform.localScale = OBJNode.transform.localScale;
         RealOBJ.transform.parent = OBJNode;
     }

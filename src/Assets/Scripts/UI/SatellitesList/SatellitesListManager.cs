@@ -92,19 +92,18 @@ public class SatellitesListManager : MonoBehaviour
         Debug.Log("Installing database at : " + assetPath);
         String realName = Path.Combine(assetPath, cvzFileName);
         
-        LoadByteFile poly = new LoadByteFile(realName);
-        poly.start((us) => WriteDatabase(us, false), (us, msg) => DownloadDatabase()); 
+        LoadByteFile loader = new LoadByteFile(realName);
+        loader.start((us) => WriteDatabase(us, false), (us, msg) => DownloadDatabase()); 
     }
 
     void DownloadDatabase()
     {
-        string trueUrl = string.Empty;
-			trueUrl = rootUrl + "/" + cvzFileName;
+        string trueUrl = rootUrl + "/" + cvzFileName;
 
 		Debug.Log("url 1 : " + trueUrl);
         
-	    LoadByteFile poly = new LoadByteFile(trueUrl);
- 	    poly.start((us) => WriteDatabase(us, true), (us, msg) => { Debug.Log("██████ Message ██████: " + msg); FetchData(); });
+	    LoadByteFile loader = new LoadByteFile(trueUrl);
+ 	    loader.start((us) => WriteDatabase(us, true), (us, msg) => { Debug.Log("██████ Message ██████: " + msg); FetchData(); });
     }
 
     void WriteDatabase(UnityStreaming us, bool isTemp)
@@ -314,9 +313,9 @@ public class SatellitesListManager : MonoBehaviour
     
     public void ResetData()
     {
-        string paterreur1 = Path.Combine(defaultDataPath, cvzFileName);
-        string patherreur2 = Path.Combine(defaultDataPath, dataxmlFolderName);
-        if (DEBUG) { Debug.Log("ResetData : " + paterreur1 + " - " + patherreur2); }
+        string cvzPath = Path.Combine(defaultDataPath, cvzFileName);
+        string dataPath = Path.Combine(defaultDataPath, dataxmlFolderName);
+        if (DEBUG) { Debug.Log("ResetData : " + cvzPath + " - " + dataPath); }
         RemoveAllChilds(DisplayList.transform);
         ResetIHM();
         PlayerPrefs.SetString("Fleet Version", string.Empty);
